@@ -228,14 +228,10 @@ namespace UnityEngine {
 	}
 
 	public static class Random {
-		private static System.Random random = new System.Random();
+		private static readonly System.Random random = new System.Random();
 
 		public static float value {
 			get { return (float)random.NextDouble(); }
-		}
-
-		public static void InitState(int seed){
-			random = new System.Random(seed);
 		}
 	}
 

@@ -54,7 +54,7 @@ namespace UnityEngine {
 			doomed[obj] = time + t;
 		}
 
-		public static void Frame(){
+		private static void Frame(){
 			var behaviours = GameObject.all.Where(go => go.activeInHierarchy)
 				.SelectMany(go => go.components.OfType<MonoBehaviour>()).Where(b => b.enabled).ToList();
 			foreach (var behaviour in behaviours.Where(b => !b.started)) {
