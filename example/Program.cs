@@ -48,11 +48,11 @@ public class Program {
 		game.itemSlotRight.transform.position = new Vector3(1, -3.5f);
 		game.coin = Prefab(prefabs, "Coin", false);
 		game.fruit = Prefab(prefabs, "Fruit", false);
-		game.itemSpriteTrees = Sprites("Tree", 10);
-		game.itemSpriteStone = Sprites("Stone", 10);
-		game.itemSpriteItem = Sprites("Magic", 3);
-		game.music = new AudioClip { name = "Music" };
-		game.sound = new[] { new AudioClip { name = "Drop" }, new AudioClip { name = "Merge" } };
+		game.itemSpriteTrees = Sprites(10);
+		game.itemSpriteStone = Sprites(10);
+		game.itemSpriteItem = Sprites(3);
+		game.music = new AudioClip();
+		game.sound = new[] { new AudioClip(), new AudioClip() };
 		ui.scoreText = new GameObject("Score").AddComponent<Text>();
 		ui.moveText = new GameObject("Move").AddComponent<Text>();
 		ui.goldText = new GameObject("Gold").AddComponent<Text>();
@@ -72,8 +72,8 @@ public class Program {
 	}
 
 	// Blank placeholders for the art.
-	private static List<Sprite> Sprites(string name, int levels){
-		return Enumerable.Range(0, levels).Select(level => new Sprite { name = name + level }).ToList();
+	private static List<Sprite> Sprites(int levels){
+		return Enumerable.Range(0, levels).Select(level => new Sprite()).ToList();
 	}
 
 	/// <summary>
