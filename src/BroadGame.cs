@@ -174,6 +174,8 @@ public class BroadGame : MonoBehaviour {
 					}
 					break;
 				}
+			}else{
+				item.GetComponent<SlotScript>().BackToBegin();
 			}
 		} else if (temp.GetComponent<ItemScript> ().Type == Data.Types.Empty) {
 			// A normal drop copies type and level from the slot piece into the empty cell.

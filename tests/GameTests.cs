@@ -244,6 +244,10 @@ public class RuleTests : SceneTest {
 			Assert.Equal(game.itemSlotLeft.transform.position, Piece(game.itemSlotLeft).transform.position);
 			UI(game).MagicOrcs(level);
 		}
+		UI(game).MagicOrcs(0);
+		Drop(game, Data.Types.Wood, 0, 3, 3);
+		Assert.Equal(game.itemSlotLeft.transform.position, Piece(game.itemSlotLeft).transform.position);
+		UI(game).MagicOrcs(0);
 		AssertCell(game, 0, 0, Data.Types.Wood, 0);
 		AssertCell(game, 3, 3, Data.Types.Empty, 0);
 		Assert.Equal("0", UI(game).moveText.text);
