@@ -45,11 +45,12 @@ public class BroadGame : MonoBehaviour {
 
 	/// <summary>
 	/// Without the persistent Sound object the menu was never loaded, so this returns to the menu
-	/// before anything else runs.
+	/// and turns itself off, so that Start never runs.
 	/// </summary>
 	void Awake(){
 		if (GameObject.Find ("Sound") == null) {
 			Application.LoadLevel("Menu");
+			enabled = false;
 			return;
 		} else {
 			SoundManager.instance.PlayMusic (music);
