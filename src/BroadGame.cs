@@ -99,8 +99,8 @@ public class BroadGame : MonoBehaviour {
 				break;
 			}
 		} else {
-			// With no stored Save value curSave stays null, so saving and screenshots have no slot
-			// name.
+			// With no stored Save value curSave stays null, so saving has no slot name and no
+			// screenshot is taken.
 			InitItemsAndSwapn ();
 		}
 		// Both slots get a fresh piece whether the board was loaded or newly made.
@@ -481,7 +481,7 @@ public class BroadGame : MonoBehaviour {
 		}
 	}
 	public void TakeScreenShoot(){
-		if (curSave != string.Empty) {
+		if (!string.IsNullOrEmpty (curSave)) {
 			StartCoroutine (SaveImage(curSave));		
 		}
 	}
@@ -512,6 +512,7 @@ public class BroadGame : MonoBehaviour {
 		screenTexture.ReadPixels(new Rect(0f,0f,Screen.width,Screen.height),0,0);
 		screenTexture.Apply();
 		byte[] dataToSave = screenTexture.EncodeToPNG();
+		Destroy(screenTexture);
 		// The picture shares the slot's name, so each slot keeps one screenshot that is
 		// overwritten.
 		string destination = Path.Combine(Application.persistentDataPath,filename + ".png");
