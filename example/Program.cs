@@ -96,9 +96,9 @@ public class Program {
 
 	private static void Print(BroadGame game){
 		var ui = game.gameObject.GetComponent<UIManager>();
-		Console.WriteLine("    " + string.Join(" ", Enumerable.Range(0, 6).Select(column => " " + column)));
-		for (int row = 0; row < 6; row++)
-			Console.WriteLine(row + ":  " + string.Join(" ", Enumerable.Range(0, 6).Select(column => Piece(Cell(game, row, column).Type, Cell(game, row, column).Level))));
+		Console.WriteLine("    " + string.Join(" ", Enumerable.Range(0, Data.Columns).Select(column => " " + column)));
+		for (int row = 0; row < Data.Rows; row++)
+			Console.WriteLine(row + ":  " + string.Join(" ", Enumerable.Range(0, Data.Columns).Select(column => Piece(Cell(game, row, column).Type, Cell(game, row, column).Level))));
 		var left = game.itemSlotLeft.transform.GetChild(0).gameObject.GetComponent<SlotScript>();
 		var right = game.itemSlotRight.transform.GetChild(0).gameObject.GetComponent<SlotScript>();
 		Console.WriteLine("left " + Piece(left.type, left.level) + "  right " + Piece(right.type, right.level));

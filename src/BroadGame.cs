@@ -379,8 +379,8 @@ public class BroadGame : MonoBehaviour {
 			DestroyAll();
 		}
 		items = new ItemArray();
-		for (int row = 0; row < 6; row++){
-			for(int column = 0; column < 6; column++){
+		for (int row = 0; row < Data.Rows; row++){
+			for(int column = 0; column < Data.Columns; column++){
 				GameObject temp = Instantiate(item) as GameObject;
 				temp.GetComponent<ItemScript>().setRandom();
 				temp.transform.parent = grid.transform;
@@ -398,8 +398,8 @@ public class BroadGame : MonoBehaviour {
 	/// True only when no cell is empty.
 	/// </summary>
 	public bool CheckGameOver(){
-		for (int row = 0; row < 6; row++){
-			for(int column = 0; column < 6; column++){
+		for (int row = 0; row < Data.Rows; row++){
+			for(int column = 0; column < Data.Columns; column++){
 				if(items[row,column].GetComponent<ItemScript>().Type == Data.Types.Empty){
 					return false;
 				}
@@ -424,8 +424,8 @@ public class BroadGame : MonoBehaviour {
 				DestroyAll();
 			}
 			items = new ItemArray();
-			for (int row = 0; row < 6; row++){
-				for(int column = 0; column < 6; column++){
+			for (int row = 0; row < Data.Rows; row++){
+				for(int column = 0; column < Data.Columns; column++){
 					// Saved items are read in row-major order, the same order SaveGame writes; the
 					// list needs 36 entries.
 					Item temp = m.items[count++];
@@ -450,8 +450,8 @@ public class BroadGame : MonoBehaviour {
 		m.score = Score;
 		m.move = Move;
 		List<Item> items = new List<Item>();
-		for (int row = 0; row < 6; row++){
-			for(int column = 0; column < 6; column++){
+		for (int row = 0; row < Data.Rows; row++){
+			for(int column = 0; column < Data.Columns; column++){
 				Item temp = this.items[row,column].GetComponent<ItemScript>().ToData();
 				items.Add(temp);
 			}
@@ -474,8 +474,8 @@ public class BroadGame : MonoBehaviour {
 	}
 
 	private void DestroyAll(){
-		for (int row = 0; row < 6; row++){
-			for(int column = 0; column < 6; column++){
+		for (int row = 0; row < Data.Rows; row++){
+			for(int column = 0; column < Data.Columns; column++){
 				Destroy(items[row, column]);
 			}
 		}

@@ -33,9 +33,9 @@ public class SceneTest {
 	// Six rows of six cells such as W0 (tree), S3 (stone) or . (empty).
 	private static List<Item> Cells(string[] rows){
 		var items = new List<Item>();
-		for (int row = 0; row < 6; row++) {
+		for (int row = 0; row < Data.Rows; row++) {
 			string[] cells = rows[row].Split(' ');
-			for (int column = 0; column < 6; column++)
+			for (int column = 0; column < Data.Columns; column++)
 				items.Add(new Item { row = row, colum = column, type = ".WS".IndexOf(cells[column][0]), level = cells[column].Length > 1 ? cells[column][1] - '0' : 0 });
 		}
 		return items;
@@ -87,7 +87,7 @@ public class SceneTest {
 
 public class JobTests : SceneTest {
 	private static string Board(BroadGame game){
-		return string.Concat(Enumerable.Range(0, 36).Select(i => Program.Cell(game, i / 6, i % 6).Type + "" + Program.Cell(game, i / 6, i % 6).Level));
+		return string.Concat(Enumerable.Range(0, Data.Rows * Data.Columns).Select(i => Program.Cell(game, i / Data.Columns, i % Data.Columns).Type + "" + Program.Cell(game, i / Data.Columns, i % Data.Columns).Level));
 	}
 
 	[Fact]
