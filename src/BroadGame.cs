@@ -36,7 +36,7 @@ public class BroadGame : MonoBehaviour {
 	private int gold;
 	private int pointMove = 0;
 
-	private GameObject goCoint;
+	private GameObject goCoin;
 	private GameObject goFruit;
 
 	private bool checkGameover;
@@ -75,7 +75,7 @@ public class BroadGame : MonoBehaviour {
 					curSave = "Save0";
 					LoadGame();				
 				}else{
-					InitItemsAndSwapn();
+					InitItemsAndSpawn();
 					curSave = "Save0";
 				}
 				break;
@@ -84,7 +84,7 @@ public class BroadGame : MonoBehaviour {
 					curSave = "Save1";
 					LoadGame();				
 				}else{
-					InitItemsAndSwapn();
+					InitItemsAndSpawn();
 					curSave = "Save1";
 				}
 				break;
@@ -93,7 +93,7 @@ public class BroadGame : MonoBehaviour {
 					curSave = "Save2";
 					LoadGame();				
 				}else{
-					InitItemsAndSwapn();
+					InitItemsAndSpawn();
 					curSave = "Save2";
 				}
 				break;
@@ -101,7 +101,7 @@ public class BroadGame : MonoBehaviour {
 		} else {
 			// With no stored Save value curSave stays null, so saving has no slot name and no
 			// screenshot is taken.
-			InitItemsAndSwapn ();
+			InitItemsAndSpawn ();
 		}
 		// Both slots get a fresh piece whether the board was loaded or newly made.
 		InitItemLeftRight ();
@@ -226,17 +226,17 @@ public class BroadGame : MonoBehaviour {
 		foreach (var go in goes) {
 			if(go.GetComponent<ItemScript>().Type == Data.Types.Stone){
 				//Gold
-				goCoint = Instantiate(coin) as GameObject;
-				goCoint.SetActive(true);
-				goCoint.transform.localPosition = go.transform.position;
-				iTween.ScaleTo(goCoint, iTween.Hash("x", 1.0f, "y",1.0f, "delay", 0f,"time", 0.5f));
-				iTween.MoveTo(goCoint,iTween.Hash("position", new Vector3(-1.884f,3.79f,-0.1f),"delay",0f,"easetype",iTween.EaseType.linear,"time",1.5f));
-				iTween.ScaleTo(goCoint, iTween.Hash("x", 0.5f, "y",0.5f, "delay", 1.6f,"time", 0.8f));
-				Destroy(goCoint,2f);
+				goCoin = Instantiate(coin) as GameObject;
+				goCoin.SetActive(true);
+				goCoin.transform.localPosition = go.transform.position;
+				iTween.ScaleTo(goCoin, iTween.Hash("x", 1.0f, "y",1.0f, "delay", 0f,"time", 0.5f));
+				iTween.MoveTo(goCoin,iTween.Hash("position", new Vector3(-1.884f,3.79f,-0.1f),"delay",0f,"easetype",iTween.EaseType.linear,"time",1.5f));
+				iTween.ScaleTo(goCoin, iTween.Hash("x", 0.5f, "y",0.5f, "delay", 1.6f,"time", 0.8f));
+				Destroy(goCoin,2f);
 
-				int cointNumber = go.GetComponent<ItemScript>().AddCoinOrWood();			
+				int coinNumber = go.GetComponent<ItemScript>().AddCoinOrWood();			
 				yield return new WaitForSeconds(1.5f);
-				gold = gameObject.GetComponent<UIManager>().UpdateCoin(cointNumber);
+				gold = gameObject.GetComponent<UIManager>().UpdateCoin(coinNumber);
 			}else if(go.GetComponent<ItemScript>().Type == Data.Types.Wood){
 				//Food
 				goFruit = Instantiate(fruit) as GameObject;
@@ -255,7 +255,7 @@ public class BroadGame : MonoBehaviour {
 	}
 
 	private void CoinNotActive(){
-		goCoint.SetActive (false);
+		goCoin.SetActive (false);
 	}
 	private void FruitNotActive(){
 		goFruit.SetActive (false);
@@ -373,7 +373,7 @@ public class BroadGame : MonoBehaviour {
 	/// <summary>
 	/// Clears any old board and fills all 36 cells with random pieces.
 	/// </summary>
-	private void InitItemsAndSwapn(){
+	private void InitItemsAndSpawn(){
 		gameObject.GetComponent<UIManager> ().ResetUI ();
 		if (items != null) {
 			DestroyAll();
