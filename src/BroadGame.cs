@@ -123,8 +123,7 @@ public class BroadGame : MonoBehaviour {
 			// With the magic helper on, only Other pieces act, and their level selects remove,
 			// convert or devour.
 			if (item.GetComponent<SlotScript>().type == Data.Types.Other) {
-				int level = item.GetComponent<SlotScript>().level;
-				switch (level) {
+				switch (item.GetComponent<SlotScript>().level) {
 				case 0:
 				//	Magic orcs destroy tile
 					if(temp.GetComponent<ItemScript>().Type == Data.Types.Stone || temp.GetComponent<ItemScript>().Type == Data.Types.Wood){
@@ -352,8 +351,7 @@ public class BroadGame : MonoBehaviour {
 	/// </summary>
 	public GameObject AddItem(GameObject parent){
 		SoundManager.instance.PlaySingle(sound[0]);
-		GameObject temp;
-		temp =  Instantiate(itemClick) as GameObject;
+		GameObject temp = Instantiate(itemClick) as GameObject;
 		temp.transform.parent = parent.transform;
 		if(Utils.Choose(60,40) + 1 == 1){
 			temp.GetComponent<SlotScript>().type = Data.Types.Wood;
@@ -452,16 +450,14 @@ public class BroadGame : MonoBehaviour {
 		List<Item> items = new List<Item>();
 		for (int row = 0; row < Data.Rows; row++){
 			for(int column = 0; column < Data.Columns; column++){
-				Item temp = this.items[row,column].GetComponent<ItemScript>().ToData();
-				items.Add(temp);
+				items.Add(this.items[row,column].GetComponent<ItemScript>().ToData());
 			}
 		}
 		m.items = items;
 		string json = JsonMapper.ToJson (m);
 		DataStorage.put (curSave, json);
-		string has = "Has" + curSave;
 		// Marks the slot as holding a save so Start loads it next time.
-		DataStorage.put (has, "Yes");
+		DataStorage.put ("Has" + curSave, "Yes");
 
 	}
 
@@ -469,8 +465,7 @@ public class BroadGame : MonoBehaviour {
 	/// Clears the slot's save flag; the stored board stays but is no longer loaded.
 	/// </summary>
 	public void NoSaveGame(){
-		string has = "Has" + curSave;
-		DataStorage.put (has, "No");
+		DataStorage.put ("Has" + curSave, "No");
 	}
 
 	private void DestroyAll(){
