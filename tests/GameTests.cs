@@ -85,7 +85,7 @@ public class SceneTest {
 	}
 }
 
-public class JobTests : SceneTest {
+public class GameTests : SceneTest {
 	private static string Board(BroadGame game){
 		return string.Concat(Enumerable.Range(0, Data.Rows * Data.Columns).Select(i => Program.Cell(game, i / Data.Columns, i % Data.Columns).Type + "" + Program.Cell(game, i / Data.Columns, i % Data.Columns).Level));
 	}
