@@ -327,7 +327,7 @@ public class BroadGame : MonoBehaviour {
 			item.transform.localPosition = Vector3.zero;
 			item.transform.localScale = Vector3.one * 0.9f;
 			// Choose(60,40) reads as an index, so index 0 gives a tree, in about 60 of 100 drops.
-			if(Utils.Choose(60,40) + 1 == 1){
+			if(Utils.Choose(60,40) == 0){
 				item.GetComponent<SlotScript>().type = Data.Types.Wood;
 				// Level is 0, 1 or 2, weighted 65, 30 and 5.
 				item.GetComponent<SlotScript>().level = Mathf.RoundToInt(Utils.Choose(65,30,5));
@@ -353,7 +353,7 @@ public class BroadGame : MonoBehaviour {
 		SoundManager.instance.PlaySingle(sound[0]);
 		GameObject temp = Instantiate(itemClick) as GameObject;
 		temp.transform.parent = parent.transform;
-		if(Utils.Choose(60,40) + 1 == 1){
+		if(Utils.Choose(60,40) == 0){
 			temp.GetComponent<SlotScript>().type = Data.Types.Wood;
 			temp.GetComponent<SlotScript>().level = Mathf.RoundToInt(Utils.Choose(65,30,5));
 			temp.GetComponent<SpriteRenderer> ().sprite = itemSpriteTrees[temp.GetComponent<SlotScript>().level];
