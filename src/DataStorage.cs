@@ -13,11 +13,7 @@ public class DataStorage {
 	/// A missing key returns an empty string.
 	/// </summary>
 	public static string get(string key){
-		string tmp = PlayerPrefs.GetString(key);
-		if (!string.IsNullOrEmpty (tmp)) {
-			return tmp;
-		}
-		return tmp;
+		return PlayerPrefs.GetString(key);
 	}
 
 	public static bool exist(string key){

@@ -10,12 +10,7 @@ public class ItemArray {
 
 	public GameObject this[int row, int column]{
 		get{
-			try{
-				return items[row, column];
-			}catch(System.Exception){
-				throw;
-			}
-
+			return items[row, column];
 		}set{
 			items[row, column] = value;
 		}
