@@ -221,8 +221,7 @@ public class BroadGame : MonoBehaviour {
 	/// after each fly-off animation starts.
 	/// </summary>
 	IEnumerator CheckFoodAndCoin(){
-		var goes = items.GetItemHasFoodorGold ();
-		foreach (var go in goes) {
+		foreach (var go in items.GetItemHasFoodorGold ()) {
 			if(go.GetComponent<ItemScript>().Type == Data.Types.Stone){
 				//Gold
 				goCoin = Instantiate(coin) as GameObject;
